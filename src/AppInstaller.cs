@@ -11,6 +11,7 @@ public class AppInstaller
 
         AppInstallInfo appInstallInfo = JsonConvert.DeserializeObject<AppInstallInfo>(json);
 
+        Directory.CreateDirectory("C://BeldaRex/Apps/AppName");
         DownloadFile(appInstallInfo.AppImage, "C://BeldaRex/Apps/AppName/appimage.png");
         DownloadFile(appInstallInfo.AppFile, "C://BeldaRex/Apps/AppName/appname.exe");
 

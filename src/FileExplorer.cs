@@ -102,12 +102,14 @@ public class FileExplorer : BaseForm
 		folderTreeView.Enabled = true;
 		folderTreeView.AllowDrop = true;
 		folderTreeView.FullRowSelect = false;
+		folderTreeView.PathSeparator = Path.DirectorySeparatorChar.ToString();
 		Controls.Add(folderTreeView);
 
 		fileListView = new ListView { Dock = DockStyle.Fill, View = View.Details };
 		fileListView.Columns.Add("File Name", -2, HorizontalAlignment.Left);
 		fileListView.DoubleClick += FileListView_DoubleClick;
 		Controls.Add(fileListView);
+		fileListView.BringToFront();
 
 		LoadRootDirectory();
 	}
@@ -205,7 +207,7 @@ public class FileExplorer : BaseForm
 
 		foreach (string folder in folders)
 		{
-			newPath = Path.Combine(newPath, folder);
+			newPath = Path.Combine(newPath, folder + Path.DirectorySeparatorChar);
 		}
 
 		if (Directory.Exists(newPath))

@@ -47,10 +47,17 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
         toolBar.Items.Add(CreateToolButton("⭕ Ellipse", "Ellipse"));
         toolBar.Items.Add(CreateToolButton("🪣 Fill", "Fill"));
         toolBar.Items.Add(CreateToolButton("🧽 Eraser", "Eraser"));
+        toolBar.Items.Add(new ToolStripButton("🎨 Color", null, ChooseColor));
         Controls.Add(toolBar);
 
         ToolStripLabel eraserSizeLabel = new ToolStripLabel("Eraser Size");
         toolBar.Items.Add(eraserSizeLabel);
+
+        ToolStripComboBox eraserSizeComboBox = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        eraserSizeComboBox.Items.AddRange(new object[] { 5, 10, 20, 40 });
+        eraserSizeComboBox.SelectedItem = eraserSize;
+        eraserSizeComboBox.SelectedIndexChanged += (s, e) => eraserSize = (int)eraserSizeComboBox.SelectedItem;
+        toolBar.Items.Add(eraserSizeComboBox);
 
         MouseDown += StartDrawing;
         MouseMove += Draw;
@@ -70,6 +77,28 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
         isDrawing = true;
         startPoint = e.Location;
         if (tool == "Freehand") endPoint = startPoint;
+        else if (tool == "Fill") FloodFill(e.Location);
+    }
+
+    private void FloodFill(Point point)
+    {
+        int target = canvas.GetPixel(point.X, point.Y).ToArgb();
+        if (target == fillColor.ToArgb()) return;
+        SaveToUndoStack();
+
+        Stack<Point> points = new Stack<Point>();
+        points.Push(point);
+        while (points.Count > 0)
+        {
+            Point p = points.Pop();
+            if (p.X < 0 || p.Y < 0 || p.X >= canvas.Width || p.Y >= canvas.Height || canvas.GetPixel(p.X, p.Y).ToArgb() != target) continue;
+            canvas.SetPixel(p.X, p.Y, fillColor);
+            points.Push(new Point(p.X + 1, p.Y));
+            points.Push(new Point(p.X - 1, p.Y));
+            points.Push(new Point(p.X, p.Y + 1));
+            points.Push(new Point(p.X, p.Y - 1));
+        }
+        Invalidate();
     }
 
     private void Draw(object sender, MouseEventArgs e)
