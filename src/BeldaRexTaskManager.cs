@@ -57,8 +57,8 @@ public class BeldaRexTaskManager : Form
 	{
 		if (formListView.SelectedItems.Count > 0)
 		{
-			string formTitle = formListView.SelectedItems[0].Text;
-			Form targetForm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == formTitle);
+			string formHandle = formListView.SelectedItems[0].SubItems[1].Text;
+			Form targetForm = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Handle.ToString() == formHandle);
 
 			if (targetForm != null)
 			{

@@ -76,12 +76,14 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
     {
         isDrawing = true;
         startPoint = e.Location;
+        if (tool == "Freehand" || tool == "Eraser") SaveToUndoStack();
         if (tool == "Freehand") endPoint = startPoint;
         else if (tool == "Fill") FloodFill(e.Location);
     }
 
     private void FloodFill(Point point)
     {
+        if (!new Rectangle(Point.Empty, canvas.Size).Contains(point)) return;
         int target = canvas.GetPixel(point.X, point.Y).ToArgb();
         if (target == fillColor.ToArgb()) return;
         SaveToUndoStack();
@@ -117,7 +119,7 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
             {
                 using (Graphics g = Graphics.FromImage(canvas))
                 {
-                    g.FillEllipse(new SolidBrush(Color.White), e.X - (eraserSize / 2), e.Y - (eraserSize / 2), eraserSize, eraserSize);
+                    g.FillEllipse(Brushes.White, e.X - (eraserSize / 2), e.Y - (eraserSize / 2), eraserSize, eraserSize);
                 }
             }
             else
@@ -187,6 +189,7 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
     private void SaveToUndoStack()
     {
         undoStack.Push((Bitmap)canvas.Clone());
+        foreach (Bitmap bitmap in redoStack) bitmap.Dispose();
         redoStack.Clear();
     }
 
@@ -194,7 +197,7 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
     {
         if (undoStack.Count > 0)
         {
-            redoStack.Push((Bitmap)canvas.Clone());
+            redoStack.Push(canvas);
             canvas = undoStack.Pop();
             Invalidate();
         }
@@ -204,7 +207,7 @@ public class RalrizoPaint : BaseForm // Наследуем BaseForm
     {
         if (redoStack.Count > 0)
         {
-            undoStack.Push((Bitmap)canvas.Clone());
+            undoStack.Push(canvas);
             canvas = redoStack.Pop();
             Invalidate();
         }

@@ -17,6 +17,7 @@ public class SettingsForm : BaseForm
 	{
 		InitializeComponent();
 		LoadSettings();
+		FormClosed += (s, e) => wallpaperPictureBox.Image?.Dispose();
 	}
 
 	private void InitializeComponent()
@@ -103,6 +104,7 @@ public class SettingsForm : BaseForm
 			{
                 if (textBox1.Text == "") Settings.Default.WallpaperPath = ofd.FileName;
                 else Settings.Default.WallpaperPath = textBox1.Text;
+				wallpaperPictureBox.Image?.Dispose();
 				wallpaperPictureBox.Image = new Bitmap(ofd.FileName);
 			}
 		}

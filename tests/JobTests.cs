@@ -193,6 +193,13 @@ public class JobTests
             Assert.Equal(White, Pixel(paint, 200, 300));
             editMenu.DropDownItems[1].PerformClick();
             Assert.Equal(Black, Pixel(paint, 200, 300));
+
+            ChooseTool(paint, "Freehand");
+            Drag(paint, 100, 400, 300, 400);
+            Assert.Equal(Black, Pixel(paint, 200, 400));
+            editMenu.DropDownItems[0].PerformClick();
+            Assert.Equal(White, Pixel(paint, 200, 400));
+            Assert.Equal(Black, Pixel(paint, 200, 300));
         }
     }
 
@@ -210,6 +217,7 @@ public class JobTests
             Assert.Equal(Black, Pixel(paint, 198, 298));
             Assert.Equal(White, Pixel(paint, 250, 250));
             Assert.Equal(White, Pixel(paint, 150, 350));
+            Drag(paint, 950, 250, 950, 250);
         }
     }
 
@@ -258,22 +266,25 @@ public class JobTests
     }
 
     [Fact]
-    public void TaskManager_ListsOpenWindow_CloseFormClosesSelected()
+    public void TaskManager_ListsOpenWindow_CloseFormClosesSelectedOfSameTitle()
     {
-        using (var window = new Form { Text = "Window " + Guid.NewGuid() })
+        using (var first = new Form { Text = "Window " + Guid.NewGuid() })
+        using (var window = new Form { Text = first.Text })
         using (var taskManager = new BeldaRexTaskManager())
         {
+            first.Show();
             window.Show();
             taskManager.Show();
             Field<Button>(taskManager, "refreshButton").PerformClick();
             var list = Field<ListView>(taskManager, "formListView");
-            ListViewItem item = list.Items.Cast<ListViewItem>().Single(i => i.Text == window.Text);
-            Assert.Equal(window.Handle.ToString(), item.SubItems[1].Text);
+            ListViewItem item = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == window.Handle.ToString());
+            Assert.Equal(window.Text, item.Text);
 
             item.Selected = true;
             Field<Button>(taskManager, "closeFormButton").PerformClick();
             Assert.True(window.IsDisposed);
-            Assert.DoesNotContain(list.Items.Cast<ListViewItem>(), i => i.Text == window.Text);
+            Assert.False(first.IsDisposed);
+            Assert.Single(list.Items.Cast<ListViewItem>(), i => i.Text == window.Text);
         }
     }
 
