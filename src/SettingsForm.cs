@@ -11,7 +11,7 @@ public class SettingsForm : BaseForm
     private ComboBox themeComboBox;
 	private CheckBox darkModeCheckBox;
 	private PictureBox wallpaperPictureBox;
-    private TextBox textBox1;
+    private TextBox wallpaperPathTextBox;
 
     public SettingsForm()
 	{
@@ -28,7 +28,7 @@ public class SettingsForm : BaseForm
 		this.saveButton = new Button();
 		this.wallpaperPictureBox = new PictureBox();
 		this.taskbarColorButton = new Button();
-        this.textBox1 = new TextBox();
+        this.wallpaperPathTextBox = new TextBox();
 
         ((System.ComponentModel.ISupportInitialize)(this.wallpaperPictureBox)).BeginInit();
 		this.SuspendLayout();
@@ -74,13 +74,13 @@ public class SettingsForm : BaseForm
 		this.taskbarColorButton.Text = "Select Taskbar Color";
 		this.taskbarColorButton.Click += new EventHandler(this.TaskbarColorButton_Click);
 
-        this.textBox1.Location = new Point(20, 41);
-        this.textBox1.Name = "textBox1";
-        this.textBox1.Size = new Size(112, 20);
-        this.textBox1.TabIndex = 6;
+        this.wallpaperPathTextBox.Location = new Point(20, 41);
+        this.wallpaperPathTextBox.Name = "wallpaperPathTextBox";
+        this.wallpaperPathTextBox.Size = new Size(112, 20);
+        this.wallpaperPathTextBox.TabIndex = 6;
 
         this.ClientSize = new Size(300, 250);
-        this.Controls.Add(this.textBox1);
+        this.Controls.Add(this.wallpaperPathTextBox);
         this.Controls.Add(this.wallpaperButton);
 		this.Controls.Add(this.themeComboBox);
 		this.Controls.Add(this.darkModeCheckBox);
@@ -102,8 +102,8 @@ public class SettingsForm : BaseForm
 			ofd.Filter = "Image Files|*.jpg;*.jpeg;*.png;*.bmp;*.gif";
 			if (ofd.ShowDialog() == DialogResult.OK)
 			{
-                if (textBox1.Text == "") Settings.Default.WallpaperPath = ofd.FileName;
-                else Settings.Default.WallpaperPath = textBox1.Text;
+                if (wallpaperPathTextBox.Text == "") Settings.Default.WallpaperPath = ofd.FileName;
+                else Settings.Default.WallpaperPath = wallpaperPathTextBox.Text;
 				wallpaperPictureBox.Image?.Dispose();
 				wallpaperPictureBox.Image = new Bitmap(ofd.FileName);
 			}
