@@ -48,18 +48,16 @@ public class FileExplorer : BaseForm
 
 	private async void LoadSubdirectoriesAsync(string path, TreeNode parentNode)
 	{
-		string dir = "";
 		try
 		{
 			string[] directories = await Task.Run(() => Directory.GetDirectories(path));
 			foreach (string directory in directories)
 			{
-				dir = directory;
 				try
 				{
-					TreeNode directoryNode = new TreeNode(Path.GetFileName(dir));
+					TreeNode directoryNode = new TreeNode(Path.GetFileName(directory));
 					parentNode.Nodes.Add(directoryNode);
-					LoadSubdirectoriesAsync(dir, directoryNode);
+					LoadSubdirectoriesAsync(directory, directoryNode);
 				}
 				catch (UnauthorizedAccessException)
 				{

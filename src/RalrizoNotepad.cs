@@ -13,7 +13,6 @@ public class RalrizoNotepad : BaseForm
 		Height = 600;
 
 		MenuStrip menu = new MenuStrip();
-		MainMenuStrip = menu; 
 		ToolStripMenuItem fileMenu = new ToolStripMenuItem("File");
 		fileMenu.DropDownItems.Add("New", null, NewFile);
 		fileMenu.DropDownItems.Add("Open", null, OpenFile);
